@@ -1,0 +1,56 @@
+/*
+ * Runs at install time: reads a folder path and account name from the installer context, adds an
+ * allow entry and a deny entry for that account to the folder's DACL, and writes only the DACL
+ * back.
+ */
+using System;
+using System.Collections.Generic;
+using System.Configuration.Install;
+using System.ComponentModel;
+using Microsoft.Win32.Security;
+
+namespace FolderAction
+{
+    /// <summary>
+    /// Marks the class so installer tools pick it up and call Install.
+    /// </summary>
+    [RunInstallerAttribute(true)]
+    public class FolderAction: Installer
+    {
+        public FolderAction()
+        {
+        }
+
+        public override void Install(System.Collections.IDictionary savedState)
+        {
+            base.Install(savedState);
+            try
+            {
+                String dir = base.Context.Parameters["dir"];
+                String user = base.Context.Parameters["user"];
+
+                // Only the DACL is read, so only it is rewritten below.
+                SecurityDescriptor sd = SecurityDescriptor.GetFileSecurity(dir, SECURITY_INFORMATION.DACL_SECURITY_INFORMATION);
+                Dacl dacl = sd.Dacl;
+
+                Sid smsaSid = new Sid(user);
+
+                // The inherit flags carry this grant down to subfolders and files.
+                dacl.AddAce(new AceAccessAllowed(smsaSid, (AccessType)DirectoryAccessType.FILE_ALL_ACCESS_INHERIT, AceFlags.CONTAINER_INHERIT_ACE | AceFlags.OBJECT_INHERIT_ACE));
+
+                DirectoryAccessType deniedRights = DirectoryAccessType.DELETE | DirectoryAccessType.WRITE_DAC | DirectoryAccessType.WRITE_OWNER | DirectoryAccessType.FILE_WRITE_ATTRIBUTES | DirectoryAccessType.FILE_WRITE_EA;
+                AccessType dirType = (AccessType)deniedRights;
+                dacl.AddAce(new AceAccessDenied(smsaSid, dirType));
+
+                sd.SetDacl(dacl);
+                sd.SetFileSecurity(dir, SECURITY_INFORMATION.DACL_SECURITY_INFORMATION);
+            }
+            catch(Exception e)
+            {
+                // Errors are printed and not rethrown, so the install still completes when this
+                // step fails.
+                Console.WriteLine(e.Message+e.StackTrace);
+            }
+        }
+    }
+}
