@@ -30,6 +30,7 @@ partial class Module {
                 );
 
   [SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+  [DllImport("rstatprog")]
   public extern static unsafe void DestroyRstatProg(RstatProg* thisPtr);
 
   [SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -46,11 +47,13 @@ partial class Module {
                      );
 
   [SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+  [DllImport("libc")]
   public extern static unsafe uint strlen(
 		  sbyte *__s
 		);
 
   [SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+  [DllImport("libc")]
   public extern static unsafe void *memmove(
 		  void *         __dst,
 		  void *         __src,
@@ -58,9 +61,11 @@ partial class Module {
 		);
 
   [SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+  [DllImport("libc", EntryPoint = "free")]
   public extern static unsafe void delete(void *ptr);
 
   [SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+  [DllImport("libc", EntryPoint = "malloc")]
   public extern static unsafe void *@new (uint n);
 
   /// <summary>
@@ -68,6 +73,7 @@ partial class Module {
   /// the HostStats storage in returnValue.
   /// </summary>
   [SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+  [DllImport("rstatprog")]
   public extern static unsafe HostStats* GetHostStats(RstatProg* thisPtr, HostStats* returnValue, int hostaddr);
 
   [SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -81,11 +87,13 @@ partial class Module {
   /// so the caller owns the memory it occupies.
   /// </summary>
   [SpecialName, SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+  [DllImport("rstatprog")]
   public extern static unsafe RstatProg* ConstructRstatProg(RstatProg* thisPtr, std.b* hname,
 		  int interval, int timeOut, std.b* localaddr)
 		  ;
 
   [SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+  [DllImport("libc", EntryPoint = "malloc")]
   public extern static unsafe void *Allocate(uint _Size);
   
   /// <summary>
@@ -108,7 +116,7 @@ partial class Module {
 	// 4, and below 16 they sit inline there; for example, 15 skips the delete and 31 frees the
 	// block. The reset afterward leaves str empty, so a second call frees nothing.
 	if (16u <= *(uint *)((byte *)str + 24))	// _BUF_SIZE = 16
-	  delete((void *)*(int *)((byte *)str + 4));
+	  delete(*(void **)((byte *)str + 4));
 	*(int *)((byte *)str + 24) = 15; //_BUF_SIZE - 1;
 	*(int *)((byte *)str + 20) = 0;
 	*(sbyte *)((byte *)str + 4) = 0;
@@ -125,6 +133,33 @@ partial class Module {
 	uint _Count = strlen(_Ptr);
 	w(str, _Ptr, _Count);
 
+	return (str);
+  }
+
+  public static unsafe std.b *w(std.b *str, std.b *_Right, uint _Roff, uint _Count)
+  {	// assign _Right [_Roff, _Roff + _Count), clipped to its end
+	uint _Size = *(uint *)((byte *)_Right + 20);
+	if (_Size - _Roff < _Count)
+	  _Count = _Size - _Roff;
+	sbyte *_Chars = 16u <= *(uint *)((byte *)_Right + 24) ? *(sbyte **)((byte *)_Right + 4) : (sbyte *)_Right + 4;
+	return (w(str, _Chars + _Roff, _Count));
+  }
+
+  public static unsafe std.b *w(std.b *str, sbyte *_Ptr, uint _Count)
+  {	// assign [_Ptr, _Ptr + _Count): inline up to 15 chars, else in a block from new
+	uint _Res = *(uint *)((byte *)str + 24);
+	sbyte *_Buf = 16u <= _Res ? *(sbyte **)((byte *)str + 4) : (sbyte *)str + 4;
+	sbyte *_New = _Res < _Count ? (sbyte *)@new(_Count + 1) : _Buf;
+	memmove(_New, _Ptr, _Count);
+	_New[_Count] = 0;
+	if (_New != _Buf)
+	{	// the old buffer is too small: free it if it was a block, and keep the new one
+	  if (16u <= _Res)
+		delete(_Buf);
+	  *(sbyte **)((byte *)str + 4) = _New;
+	  *(uint *)((byte *)str + 24) = _Count;
+	}
+	*(uint *)((byte *)str + 20) = _Count;
 	return (str);
   }
 

@@ -3,6 +3,9 @@
  * record with one float per host statistic.
  */
 using System;
+using System.Net;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using Microsoft.VisualC;
 
 public class RstatRPC {
@@ -10,6 +13,42 @@ public class RstatRPC {
   unsafe RstatProg *rp;
   int interval;
   int timeOut;
+
+  // hname and localaddr are this host's name and IPv4 address; timeOut is the seconds a call
+  // waits, interval the seconds between the two samples that GetHostStats takes.
+  public unsafe RstatRPC(String hname, int interval, int timeOut, String localaddr)
+  {
+    this.interval = interval;
+    this.timeOut = timeOut;
+    std.b name, local;
+    IntPtr namePtr = Marshal.StringToHGlobalAnsi(hname), localPtr = Marshal.StringToHGlobalAnsi(localaddr);
+    Module.ConstructString(&name, (sbyte *)namePtr);
+    Module.ConstructString(&local, (sbyte *)localPtr);
+    rp = (RstatProg *)Module.Allocate((uint)sizeof(RstatProg));
+    Module.ConstructRstatProg(rp, &name, interval, timeOut, &local);
+    Module.DestroyString(&name);
+    Module.DestroyString(&local);
+    Marshal.FreeHGlobal(namePtr);
+    Marshal.FreeHGlobal(localPtr);
+  }
+
+  unsafe ~RstatRPC()
+  {
+    Module.DestroyRstatProg(rp);
+    Module.delete(rp);
+  }
+
+  // hostaddr is an IPv4 address as IPAddress.Address holds it.
+  public unsafe HostStatsW GetHostStats(int hostaddr)
+  {
+    HostStats hs;
+    if (Module.GetHostStats(rp, &hs, hostaddr) == null)
+      throw new Exception("No host statistics from " + new IPAddress((uint)hostaddr));
+    HostStatsW w = new HostStatsW();
+    foreach (FieldInfo field in typeof(HostStatsW).GetFields())
+      field.SetValue(w, typeof(HostStats).GetField(field.Name).GetValue(hs));
+    return w;
+  }
 
   [MiscellaneousBits(1)]
   [Serializable]
