@@ -8,6 +8,10 @@ using System.Reflection;
 static class Program {
   static void Main(string[] args)
   {
+    if (args.Length < 5) {
+      Console.WriteLine("usage: RstatExample HOSTNAME INTERVAL TIMEOUT LOCALADDR HOSTADDR...");
+      return;
+    }
     try {
       RstatRPC rpc = new RstatRPC(args[0], int.Parse(args[1]), int.Parse(args[2]), args[3]);
       for (int i = 4; i < args.Length; i++) {

@@ -14,8 +14,7 @@ public class RstatRPC {
   int interval;
   int timeOut;
 
-  // hname and localaddr are this host's name and IPv4 address; timeOut is the seconds a call
-  // waits, interval the seconds between the two samples that GetHostStats takes.
+  // timeOut: seconds a call waits; interval: seconds between GetHostStats' two samples.
   public unsafe RstatRPC(String hname, int interval, int timeOut, String localaddr)
   {
     this.interval = interval;
