@@ -11,7 +11,7 @@ public class FolderActionTests {
     FolderAction.FolderAction action = new FolderAction.FolderAction();
     action.Context = new InstallContext(null, new[] { "dir=" + Dir, "user=" + user });
     action.Install(new Hashtable());
-    return File.Exists(Dir + "/.dacl") ? File.ReadAllText(Dir + "/.dacl") : null;
+    return File.ReadAllText(Dir + "/.dacl");
   }
 
   [Fact]
@@ -23,8 +23,9 @@ public class FolderActionTests {
   }
 
   [Fact]
-  public void AnUnknownAccountWritesNothing()
+  public void AnUnknownAccountFailsAndWritesNothing()
   {
-    Assert.Null(Install("no-such-account"));
+    Assert.Throws<System.ArgumentException>(() => Install("no-such-account"));
+    Assert.False(File.Exists(Dir + "/.dacl"));
   }
 }

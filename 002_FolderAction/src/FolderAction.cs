@@ -47,9 +47,9 @@ namespace FolderAction
             }
             catch(Exception e)
             {
-                // Errors are printed and not rethrown, so the install still completes when this
-                // step fails.
+                // Errors are printed and rethrown, so the install fails when this step fails.
                 Console.WriteLine(e.Message+e.StackTrace);
+                throw;
             }
         }
     }
