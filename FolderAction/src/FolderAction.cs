@@ -14,7 +14,7 @@ namespace FolderAction
     /// <summary>
     /// Marks the class so installer tools pick it up and call Install.
     /// </summary>
-    [RunInstallerAttribute(true)]
+    [RunInstaller(true)]
     public class FolderAction: Installer
     {
         public FolderAction()
@@ -26,21 +26,20 @@ namespace FolderAction
             base.Install(savedState);
             try
             {
-                String dir = base.Context.Parameters["dir"];
-                String user = base.Context.Parameters["user"];
+                String dir = Context.Parameters["dir"];
+                String user = Context.Parameters["user"];
 
                 // Only the DACL is read, so only it is rewritten below.
                 SecurityDescriptor sd = SecurityDescriptor.GetFileSecurity(dir, SECURITY_INFORMATION.DACL_SECURITY_INFORMATION);
                 Dacl dacl = sd.Dacl;
 
-                Sid smsaSid = new Sid(user);
+                Sid userSid = new Sid(user);
 
                 // The inherit flags carry this grant down to subfolders and files.
-                dacl.AddAce(new AceAccessAllowed(smsaSid, (AccessType)DirectoryAccessType.FILE_ALL_ACCESS_INHERIT, AceFlags.CONTAINER_INHERIT_ACE | AceFlags.OBJECT_INHERIT_ACE));
+                dacl.AddAce(new AceAccessAllowed(userSid, (AccessType)DirectoryAccessType.FILE_ALL_ACCESS_INHERIT, AceFlags.CONTAINER_INHERIT_ACE | AceFlags.OBJECT_INHERIT_ACE));
 
                 DirectoryAccessType deniedRights = DirectoryAccessType.DELETE | DirectoryAccessType.WRITE_DAC | DirectoryAccessType.WRITE_OWNER | DirectoryAccessType.FILE_WRITE_ATTRIBUTES | DirectoryAccessType.FILE_WRITE_EA;
-                AccessType dirType = (AccessType)deniedRights;
-                dacl.AddAce(new AceAccessDenied(smsaSid, dirType));
+                dacl.AddAce(new AceAccessDenied(userSid, (AccessType)deniedRights));
 
                 sd.SetDacl(dacl);
                 sd.SetFileSecurity(dir, SECURITY_INFORMATION.DACL_SECURITY_INFORMATION);
