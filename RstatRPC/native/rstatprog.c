@@ -9,8 +9,8 @@
 #include <rpcsvc/rstat.h>
 
 typedef struct RstatProg {
-	AUTH *auth;			/* AUTH_UNIX, with this host's name */
-	struct sockaddr_in local;	/* the address the client binds to */
+	AUTH *auth;
+	struct sockaddr_in local;
 	int interval, timeOut;		/* seconds */
 } RstatProg;
 
