@@ -30,7 +30,7 @@ public class RstatRPCTests {
   public unsafe void NativeStringsKeepUpTo15CharsInlineAndMoreInABlock()
   {
     foreach (string text in new[] { "fifteen chars..", "sixteen chars..." }) {
-      std.b str, copy;
+      std.basic_string str, copy;
       IntPtr ptr = Marshal.StringToHGlobalAnsi(text);
       Module.ConstructString(&str, (sbyte *)ptr);
       Module.ConstructString(&copy, &str);

@@ -88,8 +88,8 @@ partial class Module {
   /// </summary>
   [SpecialName, SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
   [DllImport("rstatprog")]
-  public extern static unsafe RstatProg* ConstructRstatProg(RstatProg* thisPtr, std.b* hname,
-		  int interval, int timeOut, std.b* localaddr)
+  public extern static unsafe RstatProg* ConstructRstatProg(RstatProg* thisPtr, std.basic_string* hname,
+		  int interval, int timeOut, std.basic_string* localaddr)
 		  ;
 
   [SuppressUnmanagedCodeSecurity, MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -101,16 +101,16 @@ partial class Module {
   /// setup.
   /// </summary>
   [SpecialName]
-  public static unsafe std.b *ConstructString(std.b *str, std.b *_Right)
+  public static unsafe std.basic_string *ConstructString(std.basic_string *str, std.basic_string *_Right)
   {	// construct empty string, then assign from string
 	*(int *)((byte *)str + 24) = 15; //_BUF_SIZE - 1;
 	*(int *)((byte *)str + 20) = 0;
 	*(sbyte *)((byte *)str + 4) = 0;
-	w(str, _Right, 0u, uint.MaxValue);
+	Assign(str, _Right, 0u, uint.MaxValue);
 	return (str);
   }
 
-  public static unsafe void DestroyString(std.b *str)
+  public static unsafe void DestroyString(std.basic_string *str)
   {	// destroy the object
 	// From 16 up, the characters live in a separately allocated block whose pointer sits at offset
 	// 4, and below 16 they sit inline there; for example, 15 skips the delete and 31 frees the
@@ -123,7 +123,7 @@ partial class Module {
   }
 
   [SpecialName]
-  public static unsafe std.b *ConstructString(std.b *str, sbyte *_Ptr)
+  public static unsafe std.basic_string *ConstructString(std.basic_string *str, sbyte *_Ptr)
   {	// construct empty string, then assign from _Ptr
 	*(int *)((byte *)str + 24) = 15; //_BUF_SIZE - 1;
 	*(int *)((byte *)str + 20) = 0;
@@ -131,21 +131,21 @@ partial class Module {
 	// strlen counts bytes up to the terminating zero, so _Ptr must be non-null and
 	// zero-terminated, and an empty _Ptr gives a count of 0.
 	uint _Count = strlen(_Ptr);
-	w(str, _Ptr, _Count);
+	Assign(str, _Ptr, _Count);
 
 	return (str);
   }
 
-  public static unsafe std.b *w(std.b *str, std.b *_Right, uint _Roff, uint _Count)
+  public static unsafe std.basic_string *Assign(std.basic_string *str, std.basic_string *_Right, uint _Roff, uint _Count)
   {	// assign _Right [_Roff, _Roff + _Count), clipped to its end
 	uint _Size = *(uint *)((byte *)_Right + 20);
 	if (_Size - _Roff < _Count)
 	  _Count = _Size - _Roff;
 	sbyte *_Chars = 16u <= *(uint *)((byte *)_Right + 24) ? *(sbyte **)((byte *)_Right + 4) : (sbyte *)_Right + 4;
-	return (w(str, _Chars + _Roff, _Count));
+	return (Assign(str, _Chars + _Roff, _Count));
   }
 
-  public static unsafe std.b *w(std.b *str, sbyte *_Ptr, uint _Count)
+  public static unsafe std.basic_string *Assign(std.basic_string *str, sbyte *_Ptr, uint _Count)
   {	// assign [_Ptr, _Ptr + _Count): inline up to 15 chars, else in a block from new
 	uint _Res = *(uint *)((byte *)str + 24);
 	sbyte *_Buf = 16u <= _Res ? *(sbyte **)((byte *)str + 4) : (sbyte *)str + 4;

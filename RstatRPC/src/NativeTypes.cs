@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace std {
   [StructLayout(LayoutKind.Sequential, Size = 28)]
-  public struct b { }
+  public struct basic_string { }
 
   [StructLayout(LayoutKind.Sequential, Size = 28)]
   public struct _String_base { }

@@ -19,7 +19,7 @@ public class RstatRPC {
   {
     this.interval = interval;
     this.timeOut = timeOut;
-    std.b name, local;
+    std.basic_string name, local;
     IntPtr namePtr = Marshal.StringToHGlobalAnsi(hname), localPtr = Marshal.StringToHGlobalAnsi(localaddr);
     Module.ConstructString(&name, (sbyte *)namePtr);
     Module.ConstructString(&local, (sbyte *)localPtr);
@@ -43,10 +43,10 @@ public class RstatRPC {
     HostStats hs;
     if (Module.GetHostStats(rp, &hs, hostaddr) == null)
       throw new Exception("No host statistics from " + new IPAddress((uint)hostaddr));
-    HostStatsW w = new HostStatsW();
+    HostStatsW stats = new HostStatsW();
     foreach (FieldInfo field in typeof(HostStatsW).GetFields())
-      field.SetValue(w, typeof(HostStats).GetField(field.Name).GetValue(hs));
-    return w;
+      field.SetValue(stats, typeof(HostStats).GetField(field.Name).GetValue(hs));
+    return stats;
   }
 
   [MiscellaneousBits(1)]
